@@ -15,4 +15,8 @@ namespace input.drag
             }
         }
     }
+
+    public struct DragFlag : IComponentData, IEnableableComponent
+    {
+    }
 }

@@ -17,4 +17,8 @@ namespace input.mouseOver
             }
         }
     }
+
+    public struct MouseOverFlag : IComponentData, IEnableableComponent
+    {
+    }
 }

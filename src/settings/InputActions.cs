@@ -1,0 +1,22 @@
+using UnityEngine.InputSystem;
+
+namespace settings
+{
+    /// <summary>
+    /// The class generated from the project's input actions: action map Game with the button
+    /// action Tap, bound to the mouse's left button.
+    /// </summary>
+    public class InputActions
+    {
+        public GameActions Game { get; } = new GameActions();
+
+        public void Enable() => Game.Enable();
+
+        public class GameActions
+        {
+            public InputAction Tap { get; } = new InputAction("Tap", "<Mouse>/leftButton");
+
+            public void Enable() => Tap.Enable();
+        }
+    }
+}
