@@ -109,10 +109,8 @@ public static class Program
         EntityManager em = world.EntityManager;
         T Single<T>() where T : struct, IComponentData => em.CreateEntityQuery(typeof(T)).GetSingleton<T>();
         output.WriteLine($"frame {frame}: mouse at {Single<MousePositionData>().Position}, button {(Single<MouseInputData>().MouseDown ? "down" : "up")}, {Single<DragStateData>().DragState}");
-        NativeArray<Entity> boxes = em.CreateEntityQuery(typeof(ClusterData)).ToEntityArray(Allocator.TempJob);
-        for (int i = 0; i < boxes.Length; i++)
+        foreach (Entity box in em.CreateEntityQuery(typeof(ClusterData)).ToEntityArray(Allocator.TempJob).ToArray())
         {
-            Entity box = boxes[i];
             output.WriteLine($"  {box} at {em.GetComponentData<LocalTransform>(box).Position} cluster {em.GetComponentData<ClusterData>(box).ClusterId}"
                 + $" colour {em.GetComponentData<URPMaterialPropertyBaseColor>(box).Value}"
                 + $" mouse over {em.IsComponentEnabled<MouseOverFlag>(box)} drag {em.IsComponentEnabled<DragFlag>(box)}");

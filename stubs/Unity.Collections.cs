@@ -27,6 +27,8 @@ namespace Unity.Collections
             set => _items[index] = value;
         }
 
+        public T[] ToArray() => (T[])_items.Clone();
+
         public void Dispose() => _items = null;
     }
 
