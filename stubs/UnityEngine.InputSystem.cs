@@ -25,6 +25,8 @@ namespace UnityEngine.InputSystem
 
         public void Enable() => _enabled = true;
 
+        public void Dispose() => _enabled = false;
+
         /// <summary>1 while the action is enabled and its bound button is held, else 0.</summary>
         public T ReadValue<T>() where T : struct =>
             (T)Convert.ChangeType(_enabled && _binding == "<Mouse>/leftButton" && Mouse.leftButtonPressed ? 1f : 0f, typeof(T));

@@ -34,5 +34,10 @@ namespace input
             };
             entityManager.SetComponentData(_museInputEntity, component);
         }
+
+        private void OnDestroy()
+        {
+            _inputActions.Dispose();
+        }
     }
 }

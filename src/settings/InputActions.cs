@@ -12,6 +12,9 @@ namespace settings
 
         public void Enable() => Game.Enable();
 
+        /// <summary>Disables and releases the actions.</summary>
+        public void Dispose() => Game.Tap.Dispose();
+
         public class GameActions
         {
             public InputAction Tap { get; } = new InputAction("Tap", "<Mouse>/leftButton");
