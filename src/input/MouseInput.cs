@@ -6,7 +6,7 @@ namespace input
     public class MouseInput : MonoBehaviour
     {
         public Camera Camera;
-        private Entity _museInputEntity;
+        private Entity _mouseInputEntity;
         private settings.InputActions _inputActions;
 
         private void Start()
@@ -17,7 +17,7 @@ namespace input
             EntityManager entityManager = World.DefaultGameObjectInjectionWorld.EntityManager;
             // One MouseInputData entity is created here and is overwritten every frame rather than
             // added again.
-            _museInputEntity = entityManager.CreateEntity(typeof(MouseInputData));
+            _mouseInputEntity = entityManager.CreateEntity(typeof(MouseInputData));
         }
 
         private void Update()
@@ -32,7 +32,7 @@ namespace input
                 RayOrigin = cameraRay.origin,
                 RayDirection = cameraRay.direction
             };
-            entityManager.SetComponentData(_museInputEntity, component);
+            entityManager.SetComponentData(_mouseInputEntity, component);
         }
 
         private void OnDestroy()
