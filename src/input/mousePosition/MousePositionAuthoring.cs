@@ -44,11 +44,9 @@ namespace input.mousePosition
                     CollisionFilter = collisionFilter,
                 };
                 AddComponent(entity, filter);
-                var entity1 = entity;
                 // Added with default values so the entity exists for the draw system's singleton
                 // query before any position is written.
-                var d = new MousePositionData();
-                AddComponent(entity1, d);
+                AddComponent(entity, new MousePositionData());
             }
         }
     }
