@@ -14,12 +14,12 @@ namespace input.mousePosition
 
         public void OnUpdate(ref SystemState state)
         {
-            var d = SystemAPI.GetSingleton<MousePositionData>();
+            var mousePositionData = SystemAPI.GetSingleton<MousePositionData>();
             // The builder must be disposed each frame; pushes and pops must stay paired.
             var builder = DrawingManager.GetBuilder(true);
             builder.PushColor(Color.cyan);
             builder.PushLineWidth(2);
-            builder.Cross(d.Position, 1);
+            builder.Cross(mousePositionData.Position, 1);
             builder.PopLineWidth();
             builder.PopColor();
             builder.Dispose();
